@@ -37,7 +37,7 @@ public class FinalRankingInfo : MonoBehaviour
         }
         curHealthText.text = health.ToString();
         nameText.text = playerName;
-        // flagSprite is assigned to eggIcon. flagIcon is never set here.
-        eggIcon.sprite = flagSprite;
+        // The leader's flag goes on flagIcon; eggIcon keeps its own sprite.
+        flagIcon.sprite = flagSprite;
     }
 }

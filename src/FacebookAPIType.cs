@@ -1,0 +1,4 @@
+public enum FacebookAPIType
+{
+    Friends, Global, SubmitScore
+}

@@ -1,0 +1,7 @@
+namespace ZalreLia
+{
+    public enum Plateform
+    {
+        ANDROID
+    }
+}

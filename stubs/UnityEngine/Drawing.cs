@@ -1,0 +1,118 @@
+// Stand-in for the engine's drawing and sound: cameras, renderers, materials, particles, animation, sprites, audio, GUI; all keep state only.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Canvas : Behaviour { }
+
+    public class Camera : Behaviour { }
+
+    public class Animator : Behaviour { }
+
+    public class Animation : Behaviour
+    {
+        internal string lastPlayed;
+
+        public bool Play(string animation)
+        {
+            lastPlayed = animation;
+            return true;
+        }
+    }
+
+    public class Sprite : Object { }
+
+    public class Texture2D : Object
+    {
+        public Texture2D(int width, int height) { }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, float> floats = new();
+
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public float GetFloat(string name) => floats.GetValueOrDefault(name);
+    }
+
+    public class Renderer : Component
+    {
+        Material mat;
+
+        public bool enabled { get; set; } = true;
+        public Material material { get => mat ??= new Material(); set => mat = value; }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class ParticleSystem : Component
+    {
+        MinMaxGradient color = Color.white;
+        bool emitting = true;
+
+        public bool isPlaying { get; private set; }
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
+
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Emit(int count) { }
+
+        public struct MinMaxGradient
+        {
+            public Color color;
+
+            public MinMaxGradient(Color color) => this.color = color;
+
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+
+            internal MainModule(ParticleSystem ps) => this.ps = ps;
+
+            public MinMaxGradient startColor { get => ps.color; set => ps.color = value; }
+        }
+
+        public struct EmissionModule
+        {
+            readonly ParticleSystem ps;
+
+            internal EmissionModule(ParticleSystem ps) => this.ps = ps;
+
+            public bool enabled { get => ps.emitting; set => ps.emitting = value; }
+        }
+    }
+
+    public class AudioClip : Object { }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1;
+
+        public void Play() => Played(clip);
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => Played(clip);
+
+        static void Played(AudioClip clip)
+        {
+            if (clip != null)
+                Debug.Log("[Sound] " + clip.name);
+        }
+    }
+
+    public static class GUI
+    {
+        internal static string lastText;
+
+        public static string TextArea(Rect position, string text) => lastText = text;
+    }
+}
