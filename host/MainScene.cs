@@ -103,7 +103,8 @@ internal static partial class Scenes
         level.checkDistanceDelay = level.checkVelocityDelay = 4;
         level.childCollisionDistance = level.parentCollisionDistance = 0.71f;
 
-        Skins(skinsManager, prefabs, canvas.transform);
+        ui.menuScreen = Go("MenuScreen", canvas.transform);
+        Skins(skinsManager, prefabs, ui.menuScreen.transform);
         Eggs(eggSpawner, prefabs);
         Powers(powerSpawner, prefabs);
         level.eggCollectedPsPooler = Pool("EggCollectedEffects", Effect("EggCollectedEffect", prefabs), 5);
@@ -113,7 +114,7 @@ internal static partial class Scenes
         level.plusTenPooler = Pool("PlusTenEffects", Effect("PlusTenEffect", prefabs), 2);
         level.killRewardPS = Go("KillRewardEffect").Add<ParticleSystem>();
 
-        Menu(ui, canvas.transform, spin, gift);
+        Menu(ui, spin, gift);
         Hud(ui, canvas.transform, prefabs);
         Popups(ui, canvas.transform);
         SpinWheel(spin, ads, canvas.transform, mainCam, giftCam);
@@ -176,11 +177,11 @@ internal static partial class Scenes
         return go;
     }
 
-    private static void Skins(SkinsManager skinsManager, Transform prefabs, Transform canvas)
+    private static void Skins(SkinsManager skinsManager, Transform prefabs, Transform menu)
     {
         skinsManager.skinPlacementTransform = Go("SkinPlacement", new Vector3(0, 0, -30)).transform;
         skinsManager.distanceBetweenEachSkin = 2;
-        var shop = Go("SkinShop", canvas);
+        var shop = Go("SkinShop", menu);
         skinsManager.winCountText = Text("WinCountText", shop.transform);
         skinsManager.skinButtons = new Button[SkinColors.Length];
         for (int i = 0; i < SkinColors.Length; i++)
@@ -244,10 +245,9 @@ internal static partial class Scenes
         powerSpawner.timeBetweenSpawns = 6;
     }
 
-    private static void Menu(UiManager ui, Transform canvas, SpinWheelManager spin, GiftBoxManager gift)
+    private static void Menu(UiManager ui, SpinWheelManager spin, GiftBoxManager gift)
     {
-        var menu = ui.menuScreen = Go("MenuScreen", canvas);
-        var m = menu.transform;
+        var m = ui.menuScreen.transform;
         ui.curShellsText = Text("ShellsText", m, "0");
         ui.coconutIconGo = Image("CoconutIcon", m).gameObject;
         Button("PlayButton", m, ui.PlayButton, "Play");

@@ -226,10 +226,10 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var c in roots.SelectMany(r => r.Tree()).ToArray().SelectMany(g => { g.destroyed = true; return g.components; }))
+            foreach (var g in AllGameObjects().ToArray())
             {
-                c.destroyed = true;
-                c.OnRemove();
+                g.destroyed = true;
+                g.components.ForEach(c => c.destroyed = true);
             }
             roots.Clear();
             behaviours.Clear();
