@@ -67,7 +67,11 @@ internal static class Program
                 break;
             case "stick":
                 var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-                UnityEngine.Object.FindObjectOfType<FloatingJoystick>().Direction = new Vector2(xy[0], xy[1]);
+                var joystick = UnityEngine.Object.FindObjectOfType<FloatingJoystick>();
+                if (joystick != null)
+                    joystick.Direction = new Vector2(xy[0], xy[1]);
+                else
+                    Console.WriteLine("no joystick in this scene");
                 break;
             case "hold":
             case "release":
