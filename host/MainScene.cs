@@ -82,7 +82,7 @@ internal static partial class Scenes
             if (i == 0)
             {
                 pc.isPlayer = true;
-                pc.childMovementSpeed = 6;
+                pc.childMovementSpeed = 8;
                 var movement = pc.gameObject.Add<PlayerMovement>();
                 movement.movementSpeed = 1.5f;
                 movement.rotationSpeed = 10;
@@ -92,7 +92,7 @@ internal static partial class Scenes
             }
             else
             {
-                pc.GetComponent<Rigidbody>().drag = 1;
+                pc.GetComponent<Rigidbody>().drag = 1.5f;
                 var enemy = pc.gameObject.Add<EnemyMovementScript>();
                 enemy.checkRadius = 6;
                 enemy.checkDelay = 0.5f;
