@@ -82,7 +82,7 @@ internal static partial class Scenes
             if (i == 0)
             {
                 pc.isPlayer = true;
-                pc.childMovementSpeed = 8;
+                pc.childMovementSpeed = 25;
                 var movement = pc.gameObject.Add<PlayerMovement>();
                 movement.movementSpeed = 1.5f;
                 movement.rotationSpeed = 10;
@@ -92,10 +92,11 @@ internal static partial class Scenes
             }
             else
             {
-                pc.GetComponent<Rigidbody>().drag = 1.5f;
+                pc.GetComponent<Rigidbody>().drag = 4;
                 var enemy = pc.gameObject.Add<EnemyMovementScript>();
+                enemy.movementSpeed = 20;
                 enemy.checkRadius = 6;
-                enemy.checkDelay = 0.5f;
+                enemy.checkDelay = 0.25f;
             }
         }
         follow.target = level.parents[0].transform;
@@ -192,7 +193,7 @@ internal static partial class Scenes
             var runningModel = Go("RunningModel" + SkinNames[i], prefabs);
             runningModel.Add<Animation>();
             var baby = Go("Baby" + SkinNames[i], prefabs);
-            baby.Add<Rigidbody>().drag = 25;
+            baby.Add<Rigidbody>().drag = 39;
             baby.Add<SphereCollider>().radius = 0.3f;
             baby.Add<ChildController>().rayLength = 1;
             Go("Model", baby.transform).Add<MeshAnimator>();
