@@ -266,19 +266,18 @@ public class UiManager : MonoBehaviour
 
     /// <summary>
     /// LevelManager.Start has already lowered startingBabies to the maximum and counted the refund;
-    /// closing pays it out and saves both.
+    /// it is paid and saved as the popup shows, so quitting with the popup open loses nothing.
     /// </summary>
     public void ShowCoconutRefundPopup(bool show)
     {
         coconutRefundPopup.SetActive(show);
-        if (show)
+        if (!show)
         {
-            coconutRefundText.text = LevelManager.Instance.coconutRefund.ToString();
+            GameEvents.ButtonClicked("CloseCoconutRefund");
             return;
         }
-        GameEvents.ButtonClicked("CloseCoconutRefund");
+        coconutRefundText.text = LevelManager.Instance.coconutRefund.ToString();
         LevelManager.Instance.AddShells(LevelManager.Instance.coconutRefund);
-        LevelManager.Instance.coconutRefund = 0;
         LevelManager.Instance.SaveGame();
     }
 

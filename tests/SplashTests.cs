@@ -9,7 +9,7 @@ public class SplashTests
         using var game = new GamePlay(toMenu: false);
         game.Do("wait 3");
         Assert.True(GamePlay.Active("LegalAgreementPopup"));
-        Assert.Contains("[Device] permission", game.Output);
+        Assert.Contains("Before calling permission", game.Output);
         game.Do("click AcceptButton");
         Assert.Equal("Splash", SceneManager.GetActiveScene().name);
 
