@@ -5,9 +5,6 @@ namespace UnityEngine.Android
 {
     public struct Permission
     {
-        public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
-        public const string CoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
-        public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE";
         public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
 
         static readonly HashSet<string> granted = new();
@@ -18,12 +15,6 @@ namespace UnityEngine.Android
         {
             if (granted.Add(permission))
                 Debug.Log($"[Device] permission {permission} granted");
-        }
-
-        public static void RequestUserPermissions(string[] permissions)
-        {
-            foreach (var p in permissions)
-                RequestUserPermission(p);
         }
     }
 }

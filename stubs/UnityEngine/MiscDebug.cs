@@ -4,7 +4,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => System.Console.Out.WriteLine(message);
-        public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) => Log(message);
         public static void Break() { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }

@@ -37,8 +37,6 @@ namespace UnityEngine
             S.strings.Remove(key);
         }
 
-        public static void DeleteAll() => store = new Store();
-
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);

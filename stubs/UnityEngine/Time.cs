@@ -6,10 +6,8 @@ namespace UnityEngine
         internal static double timeD, unscaledD;
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float time => (float)timeD;
-        public static float realtimeSinceStartup => (float)unscaledD;
     }
 }
