@@ -12,7 +12,7 @@ public partial class RuleTests
         .Select(t => t.GetComponent<FBLeaderboardPlayerDisplay>()).Select(r => $"{r.rankText.text} {r.nameText.text} {r.ScoreText.text}").ToArray();
 
     [Fact]
-    public void LeaderboardRowsFollowTheServersOrderAndAFailedRequestShowsNone()
+    public async System.Threading.Tasks.Task LeaderboardRowsFollowTheServersOrderAndAFailedRequestShowsNone()
     {
         var friends = FB.AccountFriends;
         FB.AccountFriends = new List<KeyValuePair<string, string>> { new("rule-1", "Sam"), new("rule-2", "Robin") };
@@ -22,7 +22,7 @@ public partial class RuleTests
             var fb = FacebookManager.Instance;
             using (var http = new HttpClient())
                 foreach (var (id, name, point) in new[] { ("rule-1", "Sam", 500), ("rule-2", "Robin", 900) })
-                    http.PostAsync(fb.SubmitScoreURL, new StringContent($"{{\"id\":\"{id}\",\"name\":\"{name}\",\"point\":\"{point}\"}}")).Result.EnsureSuccessStatusCode();
+                    (await http.PostAsync(fb.SubmitScoreURL, new StringContent($"{{\"id\":\"{id}\",\"name\":\"{name}\",\"point\":\"{point}\"}}"))).EnsureSuccessStatusCode();
             var ui = UiManager.Instance;
             game.Do("click LeaderboardButton", "wait 0.2", "click LeaderboardCloseButton");
             Assert.Empty(Rows(ui.friendsContentParent));
