@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace Firebase
 {
     public enum DependencyStatus { Available, UnavailableOther }
-    public enum LogLevel { Verbose, Debug, Info, Warning, Error, Assert }
+    public enum LogLevel { Verbose }
 
     public class FirebaseApp
     {

@@ -35,7 +35,7 @@ public static class LocalNotification
     public static void CancelNotification(int id) => Debug.Log("[Notification] cancel " + id);
 }
 
-public enum UIFeedbackType { ImpactLight, ImpactMedium, ImpactHeavy, Success, Warning, Error, Selection }
+public enum UIFeedbackType { ImpactLight, ImpactHeavy }
 
 public static class HapticFeedback
 {
