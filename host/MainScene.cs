@@ -87,7 +87,8 @@ internal static partial class Scenes
                 movement.movementSpeed = 1.5f;
                 movement.rotationSpeed = 10;
                 movement.playerModel = pc.rotationTransform;
-                movement.joystick = Go("Joystick", canvas.transform).Add<FloatingJoystick>();
+                ui.hudScreen = Go("HudScreen", canvas.transform, false);
+                movement.joystick = Go("Joystick", ui.hudScreen.transform).Add<FloatingJoystick>();
                 powerSpawner.shieldEffect = Go("ShieldEffect", pc.transform, false, playerLayer);
             }
             else
@@ -173,9 +174,11 @@ internal static partial class Scenes
 
     private static GameObject Effect(string name, Transform prefabs)
     {
-        var go = Go(name, prefabs);
-        Go(name + "Particles", go.transform).Add<ParticleSystem>();
-        return go;
+        var effect = Go(name, prefabs).Add<ParticleSystem>();
+        var main = effect.main;
+        main.duration = 1;
+        main.stopAction = ParticleSystemStopAction.Disable;
+        return effect.gameObject;
     }
 
     private static void Skins(SkinsManager skinsManager, Transform prefabs, Transform menu)
@@ -256,7 +259,6 @@ internal static partial class Scenes
         ui.extraBabyCostText = Text("ExtraFanCostText", m);
         Button("SpeedButton", m, ui.UseSpeedPower, "Start with speed");
         ui.speedCountText = Text("SpeedCountText", m);
-        Button("ShieldButton", m, ui.UseShieldPower, "Shield");
         ui.shieldCountText = Text("ShieldCountText", m);
         Button("SpinButton", m, () => spin.ShowSpinWheel(true), "Spin wheel");
         spin.spinTimerMenuText = Text("SpinTimerMenuText", m);
@@ -281,7 +283,7 @@ internal static partial class Scenes
 
     private static void Hud(UiManager ui, Transform canvas, Transform prefabs)
     {
-        var hud = ui.hudScreen = Go("HudScreen", canvas, false);
+        var hud = ui.hudScreen;
         var h = hud.transform;
         ui.remainingTimeText = Text("RemainingTimeText", h);
         Button("HudSpeedButton", h, ui.UseSpeedPower, "Speed");

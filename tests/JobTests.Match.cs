@@ -51,6 +51,8 @@ public partial class JobTests
         game.Do("wait 1");
         Assert.Equal("12", GamePlay.Player.indicatorInfo.onScreenPlayerHealthText.text);
         Assert.Contains("[Sound] goldenEggCollected", game.Output);
+        game.Do("wait 1");
+        Assert.Empty(GamePlay.Level.plusTenPooler.GetComponentsInChildren<ParticleSystem>());
     }
 
     [Fact]

@@ -10,6 +10,7 @@ public partial class RuleTests
     {
         GamePlay.Level.gameRunning = true;
         GamePlay.Level.playTimeRemaining = GamePlay.Level.playTime - 15;
+        UiManager.Instance.hudScreen.SetActive(true);
     }
 
     private static ParentController Crowd(int index, float x, float z, int fans, float fansZ)
@@ -33,7 +34,7 @@ public partial class RuleTests
 
         rival.SpawnChild(new Vector3(100, 0, 0));
         GamePlay.Level.shieldPowerCount = 1;
-        game.Do("click ShieldButton", "wait 1");
+        game.Do("click HudShieldButton", "wait 1");
         Assert.Equal((2, 3), (player.curHealth, rival.curHealth));
 
         game.Do("wait 5");

@@ -51,18 +51,41 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
+    public enum ParticleSystemStopAction { None, Disable }
+
     public class ParticleSystem : Component
     {
         MinMaxGradient color = Color.white;
         bool emitting = true;
+        float duration = 5;
+        ParticleSystemStopAction stopAction;
+        double playedAt = -1;
 
-        public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() => playedAt = Time.timeD;
         public void Emit(int count) { }
+
+        internal override void OnAttach()
+        {
+            if (stopAction == ParticleSystemStopAction.Disable) Engine.FrameUpdate += Tick;
+        }
+
+        internal override void OnRemove() => Engine.FrameUpdate -= Tick;
+
+        // Plays when its object is switched on; with stop action Disable, switches it off once played.
+        void Tick()
+        {
+            if (destroyed) Engine.FrameUpdate -= Tick;
+            else if (!gameObject.activeInHierarchy) playedAt = -1;
+            else if (playedAt < 0) Play();
+            else if (Time.timeD - playedAt >= duration)
+            {
+                playedAt = -1;
+                gameObject.SetActive(false);
+            }
+        }
 
         public struct MinMaxGradient
         {
@@ -80,6 +103,16 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) => this.ps = ps;
 
             public MinMaxGradient startColor { get => ps.color; set => ps.color = value; }
+            public float duration { get => ps.duration; set => ps.duration = value; }
+            public ParticleSystemStopAction stopAction
+            {
+                get => ps.stopAction;
+                set
+                {
+                    if (value == ParticleSystemStopAction.Disable && ps.stopAction != value) Engine.FrameUpdate += ps.Tick;
+                    ps.stopAction = value;
+                }
+            }
         }
 
         public struct EmissionModule

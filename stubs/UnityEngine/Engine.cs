@@ -191,6 +191,7 @@ namespace UnityEngine
             FrameUpdate?.Invoke();
             Coroutines.Resume();
             SendAll(bs, Msg.LateUpdate);
+            GUI.lastText = null;
             SendAll(bs, Msg.OnGUI);
             foreach (var iv in invokes.ToArray())
             {

@@ -28,8 +28,8 @@ namespace UnityEngine
                 PlayerPrefs.Unload();
             }
         }
-        public static string identifier => "com.example.crowdgame";
-        public static string productName => "Crowd Game";
+        public static string identifier => "com.example.cricketworldcup2019";
+        public static string productName => "World Cup Cricket Fans";
         public static string version => "1.0";
         public static bool genuine => true;
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Security.Cryptography;
 using System.Text;
 using PAPUnity;
@@ -16,7 +15,13 @@ namespace ZalreLia.Utilities
 
         private static string SHA1Hex(string text)
         {
-            return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+            using (SHA1 sha1 = SHA1.Create())
+            {
+                StringBuilder hex = new StringBuilder();
+                foreach (byte b in sha1.ComputeHash(Encoding.UTF8.GetBytes(text)))
+                    hex.Append(b.ToString("x2"));
+                return hex.ToString();
+            }
         }
 
         public override string GetDeviceUniqueIdentifier()
