@@ -59,6 +59,8 @@ internal static partial class Scenes
         var camera = Go("Main Camera", new Vector3(0, 20, -12));
         var mainCam = camera.Add<Camera>();
         var follow = camera.Add<CameraFollow>();
+        camera.transform.rotation = Quaternion.LookRotation(-follow.offset);
+        ui.mainCam = mainCam;
         var giftCam = Go("GiftBoxCamera").Add<Camera>();
         giftCam.enabled = false;
 

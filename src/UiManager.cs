@@ -44,6 +44,7 @@ public class UiManager : MonoBehaviour
     public TextMeshProUGUI remainingTimeText;
     public GameObject playerIndicatorPrefab;
     public Transform playerIndicatorParent;
+    public Camera mainCam;
     public GameObject shieldPowerGo;
     public Image shieldDurationImage;
     public GameObject nitrogenPowerGo;
@@ -188,6 +189,38 @@ public class UiManager : MonoBehaviour
         row.rankText.text = pc.rank.ToString();
         row.nameText.text = pc.nameAndIcon.name;
         row.healthText.text = pc.curHealth.ToString();
+    }
+
+    /// <summary>
+    /// After the leaders and the camera have moved: a leader in view gets its on-screen marker at
+    /// its projected point; one out of view (or behind the camera) gets the off-screen marker on the
+    /// screen's edge in its direction, turned to point at it (the marker points up at 0).
+    /// </summary>
+    private void LateUpdate()
+    {
+        foreach (ParentController pc in LevelManager.Instance.parents)
+        {
+            PlayerIndicatorInfo info = pc.indicatorInfo;
+            if (!info.gameObject.activeInHierarchy)
+                continue;
+            Vector3 screenPos = mainCam.WorldToScreenPoint(pc.onScreenIndicatorPos.position);
+            bool isOnScreen = screenPos.z > 0 && screenPos.x >= 0 && screenPos.x <= Screen.width && screenPos.y >= 0 && screenPos.y <= Screen.height;
+            info.onScreenIndicator.SetActive(isOnScreen);
+            info.offScreenIndicator.SetActive(!isOnScreen);
+            if (isOnScreen)
+            {
+                info.onScreenIndicator.transform.position = screenPos;
+                continue;
+            }
+            Vector3 center = new Vector3(Screen.width, Screen.height) / 2;
+            Vector3 dir = screenPos - center;
+            dir.z = 0;
+            // Behind the camera the projection comes out mirrored.
+            if (screenPos.z < 0)
+                dir = -dir;
+            info.offScreenIndicator.transform.position = center + dir * Mathf.Min(center.x / Mathf.Abs(dir.x), center.y / Mathf.Abs(dir.y));
+            info.offScreenIndicator.transform.localRotation = Quaternion.Euler(0, 0, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - 90);
+        }
     }
 
     internal void SetRemainingTime(int seconds)

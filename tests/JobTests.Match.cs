@@ -163,9 +163,22 @@ public partial class JobTests
         Assert.Equal("5", Rival(1).indicatorInfo.onScreenPlayerHealthText.text);
         Assert.Equal(Rival(1).nameAndIcon.name, Rival(1).indicatorInfo.onScreenPlayerNameText.text);
 
-        Rival(1).indicatorInfo.offScreenIndicator.transform.localRotation = Quaternion.Euler(0, 0, 90);
-        game.Do("wait 0.1");
-        Assert.Equal(270, System.Math.Round(Rival(1).indicatorInfo.offScreenHealthBG.transform.localRotation.eulerAngles.z));
+        // Near the player: the on-screen marker; far to the right: the off-screen one on the right
+        // edge, pointing right, its badge upright; back near: the on-screen one again.
+        game.Do("wait 1");
+        var player = GamePlay.Player.transform.position;
+        PlayerIndicatorInfo near = Rival(1).indicatorInfo, far = Rival(2).indicatorInfo;
+        Rival(1).transform.position = player + new Vector3(3, 0, 3);
+        Rival(2).transform.position = player + new Vector3(30, 0, 3);
+        game.Do("wait 0.05");
+        Assert.True(near.onScreenIndicator.activeSelf && !near.offScreenIndicator.activeSelf);
+        Assert.True(far.offScreenIndicator.activeSelf && !far.onScreenIndicator.activeSelf);
+        Assert.Equal(Screen.width, far.offScreenIndicator.transform.position.x, 1);
+        Assert.InRange(far.offScreenIndicator.transform.localRotation.eulerAngles.z, 260, 280);
+        Assert.InRange(far.offScreenHealthBG.transform.localRotation.eulerAngles.z, 80, 100);
+        Rival(2).transform.position = player + new Vector3(-3, 0, 3);
+        game.Do("wait 0.05");
+        Assert.True(far.onScreenIndicator.activeSelf && !far.offScreenIndicator.activeSelf);
     }
 
     [Fact]

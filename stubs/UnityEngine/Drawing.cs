@@ -1,11 +1,29 @@
-// Stand-in for the engine's drawing and sound: cameras, renderers, materials, particles, animation, sprites, audio, GUI; all keep state only.
+// Stand-in for the engine's drawing and sound: cameras, the screen, renderers, materials, particles, animation, sprites, audio, GUI; all keep state only.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Canvas : Behaviour { }
 
-    public class Camera : Behaviour { }
+    public class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60;
+
+        // Perspective projection with a vertical field of view; a point behind the camera comes out mirrored, as in the engine.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float f = Screen.height / 2f / (float)System.Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+            return new Vector3(Screen.width / 2f + p.x * f / p.z, Screen.height / 2f + p.y * f / p.z, p.z);
+        }
+    }
+
+    // A phone held upright.
+    public static class Screen
+    {
+        public static int width => 1080;
+        public static int height => 1920;
+    }
 
     public class Animator : Behaviour { }
 
