@@ -77,6 +77,10 @@ internal static class Program
             case "release":
                 Input.SetButton(arg, words[0] == "hold");
                 break;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                Wait(FrameTime);
+                break;
             case "pause":
             case "resume":
                 Engine.SendApplicationPause(words[0] == "pause");

@@ -26,6 +26,7 @@ internal static partial class Scenes
     private static void Splash()
     {
         Go("GameState").Add<GameState>().startState = GameStates.LEGAL;
+        Go("BackButtonManager").Add<BackButtonManager>();
         Go("GameEvents").Add<GameEvents>();
 
         var fb = Go("FacebookManager").Add<FacebookManager>();

@@ -238,7 +238,7 @@ public class UiManager : MonoBehaviour
         if (show)
         {
             GameEvents.ButtonClicked("Info");
-            GameState.Instance.SetState(GameStates.MENU);
+            GameState.Instance.SetState(GameStates.INFO_POPUP);
         }
         infoPopup.SetActive(show);
     }

@@ -30,7 +30,7 @@ public partial class JobTests
         using var menu = game.Relaunch();
         var before = State;
         menu.Do("click InfoButton");
-        OpenAndClose(menu, MENU, ("AboutUs", ABOUT_US), ("Disclaimer", DISCLAIMER), ("Eula", EULA), ("Terms", TERMS), ("Privacy", PRIVACY));
+        OpenAndClose(menu, INFO_POPUP, ("AboutUs", ABOUT_US), ("Disclaimer", DISCLAIMER), ("Eula", EULA), ("Terms", TERMS), ("Privacy", PRIVACY));
         menu.Do("click InfoCloseButton");
         Assert.Equal(before, State);
         Assert.False(GamePlay.Active("InfoPopup"));
@@ -128,5 +128,32 @@ public partial class JobTests
         using var game = new GamePlay();
         game.Do("wait 1.1");
         Assert.Matches("^FPS : (59|60)$", GamePlay.Text("FPSText"));
+    }
+
+    [Fact]
+    public void Job28_BackClosesWhatGameStateNamesButNotDuringAMatch()
+    {
+        using var game = new GamePlay(toMenu: false);
+        game.Do("wait 3", "click DisclaimerButton", "back");
+        Assert.Equal(LEGAL, State);
+        Assert.False(GamePlay.Active("DisclaimerPopup"));
+
+        using var menu = game.Relaunch();
+        menu.Do("click InfoButton", "click TermsButton", "back");
+        Assert.Equal(INFO_POPUP, State);
+        menu.Do("back", "click SpinButton", "back");
+        Assert.Equal(MENU_SCREEN, State);
+        Assert.False(GamePlay.Active("InfoPopup") || GamePlay.Active("SpinWheelPopup"));
+        menu.Do("click GiftButton", "back");
+        Assert.Equal(GIFT_BOX, State);
+        menu.Do("wait 4", "back", "click GiftButton", "back");
+        Assert.False(GamePlay.Active("GiftRewardScreen") || GamePlay.Active("GiftTimerPopup"));
+
+        menu.Do("click PlayButton", "wait 0.5", "back");
+        Assert.True(GamePlay.Level.gameRunning && GamePlay.Active("HudScreen"));
+        GamePlay.Level.playTimeRemaining = 0;
+        menu.Do("wait 1.1", "back", "wait 0.5");
+        Assert.Contains("[Analytics] Continue clicked", menu.Output);
+        Assert.Equal(MENU_SCREEN, State);
     }
 }

@@ -91,14 +91,14 @@ public partial class RuleTests
         game.Do("click GoogleCloseButton");
         Assert.Equal(menu, State);
         game.Do("click InfoButton");
-        Assert.Equal(GameStates.MENU, State);
+        Assert.Equal(GameStates.INFO_POPUP, State);
         foreach (var (name, state) in new[] { ("Disclaimer", GameStates.DISCLAIMER), ("Eula", GameStates.EULA), ("Terms", GameStates.TERMS),
             ("Privacy", GameStates.PRIVACY), ("AboutUs", GameStates.ABOUT_US) })
         {
             game.Do($"click {name}Button");
             Assert.Equal((state, true), (State, GamePlay.Active(name + "Popup")));
             game.Do($"click {name}CloseButton");
-            Assert.Equal((GameStates.MENU, false), (State, GamePlay.Active(name + "Popup")));
+            Assert.Equal((GameStates.INFO_POPUP, false), (State, GamePlay.Active(name + "Popup")));
         }
         game.Do("click InfoCloseButton");
         Assert.Equal((menu, false), (State, GamePlay.Active("InfoPopup")));

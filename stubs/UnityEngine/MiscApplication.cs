@@ -10,6 +10,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { Android = 11 }
 
+    public enum KeyCode { Escape = 27 }
+
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
@@ -48,7 +50,23 @@ namespace UnityEngine
                 held.Remove(name);
         }
 
-        internal static void ReleaseAll() => held.Clear();
+        static KeyCode? keyDown;
+        static int keyDownFrame;
+
+        public static bool GetKeyDown(KeyCode key) => keyDown == key && Time.frameCount == keyDownFrame;
+
+        /// <summary>The key counts as pressed during the next frame only.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            keyDown = key;
+            keyDownFrame = Time.frameCount + 1;
+        }
+
+        internal static void ReleaseAll()
+        {
+            held.Clear();
+            keyDown = null;
+        }
     }
 
     public static class SystemInfo
