@@ -19,20 +19,20 @@ public partial class JobTests
             phone.Do("click FBLogInButton", "wait 1.5");
             Assert.False(GamePlay.Active("FBLogInButton"));
             Assert.Contains("[Leaderboard server] submitScore id=17017 point=0", phone.Output);
-            phone.Do("click FBLogOutButton");
-            Assert.True(GamePlay.Active("FBLogInButton"));
-            Assert.False(GamePlay.Active("FBBonus"));
-            phone.Do("click FBLogInButton", "wait 1.2");
-            Assert.Equal("50", GamePlay.Text("ShellsText"));
             phone.Do("quit");
 
             using (var tablet = new GamePlay())
             {
                 GamePlay.Level.totalScore = 497;
-                tablet.Do("click FBLogInButton", "wait 0.1");
+                tablet.Do("click FBLogInButton", "wait 0.1", "click FBLogOutButton");
             }
             using var again = new GamePlay(saveDir: phone.SaveDir);
             Assert.True(GamePlay.Active("FBLogOutButton"));
+            again.Do("click FBLogOutButton");
+            Assert.True(GamePlay.Active("FBLogInButton"));
+            Assert.False(GamePlay.Active("FBBonus"));
+            again.Do("click FBLogInButton", "wait 1.2");
+            Assert.Equal("50", GamePlay.Text("ShellsText"));
             again.Do("click LeaderboardButton", "wait 0.5");
             Assert.Equal(497, GamePlay.Level.totalScore);
             Assert.Contains("[Google] report score 497", again.Output);
@@ -50,6 +50,11 @@ public partial class JobTests
     {
         GooglePlayGames.PlayGamesPlatform.Authenticated = false;
         using var game = new GamePlay();
+        var before = State;
+        Application.internetReachability = NetworkReachability.NotReachable;
+        try { game.Do("click GoogleButton", "pause", "resume"); }
+        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Assert.Equal((false, before), (GamePlay.Active("GooglePopup"), State));
         game.Do("click GoogleButton", "click GoogleCloseButton", "click PlayButton");
         GamePlay.Level.playTimeRemaining = 0;
         game.Do("wait 1.5");
@@ -57,12 +62,8 @@ public partial class JobTests
 
         using var again = game.Relaunch();
         Assert.Contains("[Google] leaderboard init", again.Output);
-        var before = State;
         again.Do("click GoogleButton", "pause", "resume");
-        Assert.False(GamePlay.Active("GooglePopup"));
-        Assert.Equal(before, State);
-        using var third = again.Relaunch();
-        Assert.DoesNotContain("[Google] leaderboard init", third.Output);
+        Assert.Equal((true, GameStates.GOOGLE_POPUP), (GamePlay.Active("GooglePopup"), State));
     }
 
     [Fact]

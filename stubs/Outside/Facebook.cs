@@ -1,5 +1,6 @@
-// Stand-in for the Facebook SDK: sign-in with one local account, its Graph answers, and the SDK's JSON helpers.
+// Stand-in for the Facebook SDK: sign-in with one local account (the session kept in a file on the device), its Graph answers, and the SDK's JSON helpers.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -72,11 +73,13 @@ namespace Facebook.Unity
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
+        static string Session => Path.Combine(Application.persistentDataPath, "facebook-session");
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
         {
             Debug.Log("[Facebook] init");
             IsInitialized = true;
+            IsLoggedIn = File.Exists(Session);
             onInitComplete();
         }
 
@@ -89,6 +92,7 @@ namespace Facebook.Unity
                 return;
             }
             IsLoggedIn = true;
+            File.WriteAllText(Session, AccountId);
             callback(new Result(new Dictionary<string, string> { ["user_id"] = AccountId }));
         }
 
@@ -107,6 +111,7 @@ namespace Facebook.Unity
         {
             Debug.Log("[Facebook] log out");
             IsLoggedIn = false;
+            File.Delete(Session);
         }
     }
 }

@@ -1,4 +1,6 @@
-// Stand-in for the game's leaderboard server: HTTP on 127.0.0.1 that keeps the posted scores in memory.
+// Stand-in for the game's leaderboard server: HTTP on 127.0.0.1 that keeps the highest posted score of each id, in the
+// file that GAME_LEADERBOARD_FILE names (so it outlives one launch), else in memory.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,6 +21,7 @@ namespace LeaderboardService
         public string BaseUrl;
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
+        readonly string file = Environment.GetEnvironmentVariable("GAME_LEADERBOARD_FILE");
 
         public static LeaderboardServer Start()
         {
@@ -27,6 +30,9 @@ namespace LeaderboardService
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             LeaderboardServer server = new LeaderboardServer { BaseUrl = $"http://127.0.0.1:{port}/api/" };
+            if (File.Exists(server.file))
+                foreach (Player p in JsonSerializer.Deserialize<Player[]>(File.ReadAllText(server.file)))
+                    server.players[p.id] = p;
             server.listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             server.listener.Start();
             new Thread(server.Serve) { IsBackground = true }.Start();
@@ -53,7 +59,10 @@ namespace LeaderboardService
                     {
                         case "/api/submitScore":
                             Player p = new Player((string)q["id"], (string)q["packageName"], long.Parse((string)q["point"]), (string)q["name"], "", (string)q["lan"]);
-                            players[p.id] = p;
+                            if (!players.TryGetValue(p.id, out Player held) || held.point < p.point)
+                                players[p.id] = p;
+                            if (file != null)
+                                File.WriteAllText(file, JsonSerializer.Serialize(players.Values));
                             result = new[] { p };
                             Debug.Log($"[Leaderboard server] submitScore id={p.id} point={p.point}");
                             break;

@@ -46,7 +46,12 @@ namespace AppAdvisory.social
 {
     public static class LeaderboardManager
     {
-        public static void Init() => Debug.Log("[Google] leaderboard init");
+        public static void Init()
+        {
+            Debug.Log("[Google] leaderboard init");
+            if (Application.internetReachability != NetworkReachability.NotReachable)
+                GooglePlayGames.PlayGamesPlatform.Authenticated = true;
+        }
 
         public static void ReportScore(int score) => Debug.Log("[Google] report score " + score);
     }
