@@ -127,10 +127,10 @@ internal static partial class Scenes
     {
         int obstacles = LayerMask.NameToLayer("Obstacles");
         void Box(string name, Vector3 position, Vector3 size) => Go(name, position, null, obstacles).Add<BoxCollider>().size = size;
-        Box("WallNorth", new Vector3(0, 0, 21), new Vector3(44, 2, 1));
-        Box("WallSouth", new Vector3(0, 0, -21), new Vector3(44, 2, 1));
-        Box("WallEast", new Vector3(21, 0, 0), new Vector3(1, 2, 44));
-        Box("WallWest", new Vector3(-21, 0, 0), new Vector3(1, 2, 44));
+        Box("WallNorth", new Vector3(0, 0, 23), new Vector3(52, 2, 5));
+        Box("WallSouth", new Vector3(0, 0, -23), new Vector3(52, 2, 5));
+        Box("WallEast", new Vector3(23, 0, 0), new Vector3(5, 2, 52));
+        Box("WallWest", new Vector3(-23, 0, 0), new Vector3(5, 2, 52));
         Box("Rock0", new Vector3(8, 0, 8), new Vector3(3, 2, 3));
         Box("Rock1", new Vector3(-8, 0, -6), new Vector3(3, 2, 3));
 

@@ -106,19 +106,19 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job08_FollowerLeftBehindTurnsBackIntoAnEgg()
+    public void Job08_FollowerCaughtOnARockIsLeftBehindAndTurnsBackIntoAnEgg()
     {
         using var game = new GamePlay();
-        GamePlay.Level.AddShells(10);
-        game.Do("click BuyFollowerButton", "click PlayButton", "wait 0.5");
-        GamePlay.Player.childMovementSpeed = 0;
-        var child = GamePlay.Player.childrenList[0];
-        var left = GamePlay.Player.transform.position + new Vector3(-10, 0, 0);
-        child.transform.position = left;
-        game.Do("stick 0 1", "wait 4.5");
-        Assert.False(child.gameObject.activeSelf);
-        Assert.DoesNotContain(child, GamePlay.Player.childrenList);
-        Assert.Contains(Object.FindObjectsOfType<Egg>(), e => Vector3.Distance(e.transform.position, left) < 5);
+        // Fans picked up north of Rock1 follow straight into its top while the player runs past
+        // its west side on to the south wall.
+        game.Do("click PlayButton", "stick 0.12 -1", "wait 3.2", "stick 0 -1", "wait 3.5");
+        var rock = GameObject.Find("Rock1").transform.position;
+        var caught = GamePlay.Player.childrenList.Single(c => Vector3.Distance(c.transform.position, rock) < 2.5f);
+        game.Do("wait 1.5");
+        Assert.Equal(-20, GamePlay.Player.transform.position.z, 2);
+        Assert.False(caught.gameObject.activeSelf);
+        Assert.DoesNotContain(caught, GamePlay.Player.childrenList);
+        Assert.Contains(GameObject.Find("Eggs").GetComponentsInChildren<Egg>(true), e => Vector3.Distance(e.transform.position, caught.transform.position) < 0.5f);
     }
 
     [Fact]

@@ -176,6 +176,11 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             foreach (var r in bodies.ToArray()) if (r.gameObject.activeInHierarchy) r.Step(dt);
+            var solid = colliders.Where(c => Pick(c, -1, false) && c.Live).ToLookup(c => c.attachedRigidbody);
+            foreach (var body in solid.Where(g => g.Key != null))
+                foreach (var c in body)
+                    foreach (var w in solid[null])
+                        Push(body.Key, c, Out(c, w));
             var live = colliders.Where(c => Pick(c, -1, true) && c.Live).OrderBy(c => c.at.x - c.Half).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             foreach (var c in live) c.body = c.attachedRigidbody != null;
@@ -193,6 +198,38 @@ namespace UnityEngine
                     }
                 }
             touching = now;
+        }
+
+        // Moves the body by push and drops the part of its velocity that goes against push.
+        static void Push(Rigidbody r, Collider c, Vector3 push)
+        {
+            if (push == Vector3.zero) return;
+            r.transform.position += push;
+            c.at += push;
+            var n = push.normalized;
+            r.velocity -= n * Mathf.Min(0, Vector3.Dot(r.velocity, n));
+        }
+
+        // The shortest move that takes a out of b: along the line between a sphere and the nearest
+        // point of b, else along the axis of least overlap.
+        static Vector3 Out(Collider a, Collider b)
+        {
+            if (a is BoxCollider && b is SphereCollider) return -Out(b, a);
+            var d = a.at - b.Closest(a.at);
+            float r = a.Radius + b.Radius, m = d.magnitude, least = float.MaxValue;
+            if (a is SphereCollider && m > 0) return m < r ? d * ((r - m) / m) : Vector3.zero;
+            var push = Vector3.zero;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = a.Extent[i] + b.Extent[i] + r - Math.Abs(a.at[i] - b.at[i]);
+                if (o <= 0) return Vector3.zero;
+                if (o < least)
+                {
+                    least = o;
+                    push = new Vector3(i == 0 ? 1 : 0, i == 1 ? 1 : 0, i == 2 ? 1 : 0) * (a.at[i] < b.at[i] ? -o : o);
+                }
+            }
+            return push;
         }
 
         static bool Overlap(Collider a, Collider b)
