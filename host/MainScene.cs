@@ -134,8 +134,14 @@ internal static partial class Scenes
         Box("WallSouth", new Vector3(0, 0, -23), new Vector3(52, 2, 5));
         Box("WallEast", new Vector3(23, 0, 0), new Vector3(5, 2, 52));
         Box("WallWest", new Vector3(-23, 0, 0), new Vector3(5, 2, 52));
-        Box("Rock0", new Vector3(8, 0, 8), new Vector3(3, 2, 3));
-        Box("Rock1", new Vector3(-8, 0, -6), new Vector3(3, 2, 3));
+        // Cross-shaped rocks: a follower pulled into one of their inner corners is held there.
+        var rocks = new[] { new Vector3(8, 0, 8), new Vector3(-8, 0, -6), new Vector3(8, 0, -8), new Vector3(-8, 0, 8) };
+        for (int i = 0; i < rocks.Length; i++)
+        {
+            Box("Rock" + i, rocks[i], new Vector3(3, 2, 3));
+            Box("Rock" + i + "BarX", rocks[i], new Vector3(9, 2, 1));
+            Box("Rock" + i + "BarZ", rocks[i], new Vector3(1, 2, 9));
+        }
 
         var areas = Go("SpawnAreas").transform;
         level.spawnArea1 = Points("SpawnA", areas, new Vector3(0, 0, 0), new Vector3(-12, 0, -12), new Vector3(12, 0, -12), new Vector3(12, 0, 12), new Vector3(-12, 0, 12));

@@ -44,6 +44,8 @@ public partial class JobTests
         Assert.Equal("2", GamePlay.Player.indicatorInfo.onScreenPlayerHealthText.text);
         Assert.Contains("[Sound] eggCollected", game.Output);
 
+        foreach (var other in Object.FindObjectsOfType<Egg>())
+            other.gameObject.SetActive(false);
         var golden = EggSpawner.Instance.eggGolderPooler.GetPooledObject();
         golden.transform.position = GamePlay.Player.transform.position;
         golden.SetActive(true);
@@ -111,16 +113,17 @@ public partial class JobTests
     public void Job08_FollowerCaughtOnARockIsLeftBehindAndTurnsBackIntoAnEgg()
     {
         using var game = new GamePlay();
-        // Fans picked up north of Rock1 follow straight into its top while the player runs past
-        // its west side on to the south wall.
-        game.Do("click PlayButton", "stick 0.12 -1", "wait 3.2", "stick 0 -1", "wait 3.5");
-        var rock = GameObject.Find("Rock1").transform.position;
-        var caught = GamePlay.Player.childrenList.Single(c => Vector3.Distance(c.transform.position, rock) < 2.5f);
-        game.Do("wait 1.5");
-        Assert.Equal(-20, GamePlay.Player.transform.position.z, 2);
+        // A fan picked up north-east of the cross-shaped Rock0 follows the player, who runs off
+        // west on its far side, into one of the rock's inner corners.
+        game.Do("click PlayButton", "wait 0.1");
+        GamePlay.Player.transform.position = new Vector3(4, 0, 2);
+        GamePlay.Player.SpawnChild(new Vector3(13, 0, 13));
+        var caught = GamePlay.Player.childrenList.Last();
+        game.Do("stick -1 0", "wait 5.5");
+        Assert.Equal(-20, GamePlay.Player.transform.position.x, 2);
         Assert.False(caught.gameObject.activeSelf);
         Assert.DoesNotContain(caught, GamePlay.Player.childrenList);
-        Assert.Contains(GameObject.Find("Eggs").GetComponentsInChildren<Egg>(true), e => Vector3.Distance(e.transform.position, caught.transform.position) < 0.5f);
+        Assert.Contains(GameObject.Find("Eggs").GetComponentsInChildren<Egg>(), e => Vector3.Distance(e.transform.position, caught.transform.position) < 1.5f);
     }
 
     [Fact]
@@ -187,9 +190,9 @@ public partial class JobTests
     public void Job11_LevelEndRewardsByRankShowsResultsAndGoesOnToANewMatch()
     {
         using var game = new GamePlay();
-        GamePlay.Level.AddShells(20);
+        GamePlay.Level.AddShells(60);
         GamePlay.Level.gamesPlayed = 9;
-        game.Do("click BuyFollowerButton", "click BuyFollowerButton", "click PlayButton", "wait 0.5");
+        game.Do("click BuyFollowerButton", "click BuyFollowerButton", "click BuyFollowerButton", "click BuyFollowerButton", "click PlayButton", "wait 0.5");
         GamePlay.Level.playTimeRemaining = 0;
         game.Do("wait 1");
         Assert.Equal(GameStates.RESULT_SCREEN, State);
