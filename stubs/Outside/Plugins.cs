@@ -8,9 +8,7 @@ namespace FSG.MeshAnimator
     public class MeshAnimator : MonoBehaviour
     {
         public float speed = 1;
-        public string currentAnimation;
-
-        public void Play(string name) => currentAnimation = name;
+        public void Play(string name) { }
     }
 }
 

@@ -29,13 +29,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        internal string lastPlayed;
-
-        public bool Play(string animation)
-        {
-            lastPlayed = animation;
-            return true;
-        }
+        public bool Play(string animation) => true;
     }
 
     public class Sprite : Object { }
@@ -57,7 +51,6 @@ namespace UnityEngine
     {
         Material mat;
 
-        public bool enabled { get; set; } = true;
         public Material material { get => mat ??= new Material(); set => mat = value; }
     }
 

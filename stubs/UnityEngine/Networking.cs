@@ -21,10 +21,8 @@ namespace UnityEngine.Networking
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
+        public bool isHttpError { get; private set; }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
@@ -39,25 +37,19 @@ namespace UnityEngine.Networking
             try
             {
                 using var response = client.Send(request);
-                responseCode = (long)response.StatusCode;
+                isHttpError = (int)response.StatusCode >= 400;
                 if (downloadHandler != null)
                     downloadHandler.data = response.Content.ReadAsByteArrayAsync().Result;
-                if (isHttpError)
-                    error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
             }
             catch (Exception)
             {
                 isNetworkError = true;
-                error = "Cannot connect to destination host";
             }
-            return new UnityWebRequestAsyncOperation { webRequest = this, isDone = true };
+            return new UnityWebRequestAsyncOperation { isDone = true };
         }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UploadHandler
     {

@@ -74,7 +74,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 target)
