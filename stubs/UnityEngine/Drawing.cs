@@ -114,10 +114,9 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) => this.ps = ps;
 
             public MinMaxGradient startColor { get => ps.color; set => ps.color = value; }
-            public float duration { get => ps.duration; set => ps.duration = value; }
+            public float duration { set => ps.duration = value; }
             public ParticleSystemStopAction stopAction
             {
-                get => ps.stopAction;
                 set
                 {
                     if (value == ParticleSystemStopAction.Disable && ps.stopAction != value) Engine.FrameUpdate += ps.Tick;
