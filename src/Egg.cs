@@ -141,6 +141,7 @@ public class Egg : MonoBehaviour
 
     private void OnDrawGizmos()
     {
+        Transform myTransform = transform;
         Gizmos.color = Color.red;
         Gizmos.DrawRay(myTransform.position, myTransform.forward * collisionDistance);
         Gizmos.DrawRay(myTransform.position, myTransform.right * collisionDistance);

@@ -153,7 +153,7 @@ public class EggSpawner : MonoBehaviour
     {
         LevelManager levelManager = LevelManager.Instance;
         deltaTime = Time.deltaTime;
-        for (int i = 0; i < spawnedEggs.Count; i++)
+        for (int i = spawnedEggs.Count - 1; i >= 0; i--)
         {
             Egg egg = spawnedEggs[i];
             egg.Wander(deltaTime);

@@ -201,7 +201,7 @@ public class EnemyMovementScript : MonoBehaviour
                             {
                                 egg = curEgg;
                             }
-                            else if (!egg.isGoldenEgg || egg.isGoldenEgg && curEgg.isGoldenEgg)
+                            else if (!egg.isGoldenEgg && !curEgg.isGoldenEgg || egg.isGoldenEgg && curEgg.isGoldenEgg)
                             {
                                 if (Vector3.SqrMagnitude(myTransform.position - curEgg.myTransform.position) < Vector3.SqrMagnitude(myTransform.position - egg.myTransform.position))
                                 {
@@ -243,8 +243,8 @@ public class EnemyMovementScript : MonoBehaviour
         int multiplier = 1;
         int amt = 10;
         // Turns the direction in growing steps of 10° until no obstacle is within 2 units, trying
-        // one side and then the other. The loop has no exit other than finding a clear ray.
-        while (Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
+        // one side and then the other, and gives up once both sides are tried half a turn round.
+        while (multiplier * amt <= 360 && Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
         {
             dir = Quaternion.Euler(0f, -(multiplier++ * amt), 0) * dir;
             if (Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
@@ -271,7 +271,7 @@ public class EnemyMovementScript : MonoBehaviour
             int multiplier = 1;
             int amt = 10;
 
-            while (Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
+            while (multiplier * amt <= 360 && Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
             {
                 dir = Quaternion.Euler(0f, -(multiplier++ * amt), 0) * dir;
                 if (Physics.Raycast(myTransform.position, dir, 2f, 1 << LayerMask.NameToLayer("Obstacles")))
@@ -297,6 +297,7 @@ public class EnemyMovementScript : MonoBehaviour
                 Vector3 randomDir = Random.insideUnitCircle;
                 // Maps the 2D random point onto the XZ plane.
                 randomDir.z = randomDir.y;
+                randomDir.y = 0;
                 dir = LevelManager.CustomNormalize(randomDir) * movementSpeed;
                 dir.y = 0;
 

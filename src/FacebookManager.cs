@@ -390,7 +390,7 @@ public class FacebookManager : MonoBehaviour
 
         
 
-        UnityWebRequest www = new UnityWebRequest(URL, "POST");
+        using UnityWebRequest www = new UnityWebRequest(URL, "POST");
         www.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(json));
         www.downloadHandler = new DownloadHandlerBuffer();
         www.SetRequestHeader("Content-Type", "application/json");

@@ -111,7 +111,7 @@ public class LevelManager : MonoBehaviour
 
         for (int i = spawnArea.Length - 1; i > 0; i--)
         {
-            int rnd = Random.Range(0, i);
+            int rnd = Random.Range(0, i + 1);
             Transform temp = spawnArea[i];
             spawnArea[i] = spawnArea[rnd];
             spawnArea[rnd] = temp;

@@ -203,6 +203,10 @@ public class ParentController : MonoBehaviour, System.IComparable<ParentControll
         }
         curHealth -= 1;
         indicatorInfo.offScreenPlayerHealthText.text = indicatorInfo.onScreenPlayerHealthText.text = curHealth.ToString();
+        if (isPlayer) {
+            CameraFollow.Instance.SetHealth(curHealth);
+        }
+        LevelManager.Instance.SetRanking();
         childrenList.Remove(child);
         EggSpawner.Instance.SpawnNormalEgg(child.transform.position);
         child.gameObject.SetActive(false);
@@ -234,6 +238,7 @@ public class ParentController : MonoBehaviour, System.IComparable<ParentControll
             child = null;
             return;
         }
+        curHealth -= 1;
         if (otherParent.isPlayer) {
             LevelManager.Instance.BabyCollectedEffect(child.myTransform.position, AudioManager.Instance.babyCollected);
         }
@@ -242,7 +247,6 @@ public class ParentController : MonoBehaviour, System.IComparable<ParentControll
             CameraFollow.Instance.SetHealth(curHealth);
         }
         otherParent.SpawnChild(child.myTransform.position);
-        curHealth -= 1;
         indicatorInfo.offScreenPlayerHealthText.text = indicatorInfo.onScreenPlayerHealthText.text = curHealth.ToString();
         childrenList.Remove(child);
         child.gameObject.SetActive(false);
@@ -446,7 +450,7 @@ public class ParentController : MonoBehaviour, System.IComparable<ParentControll
             }
             if (checkDistanceTimer <= 0) {
                 checkDistanceTimer = checkDistanceTimerDelay;
-                for (childIndex = 0; childIndex < childrenList.Count; childIndex++) {
+                for (childIndex = childrenList.Count - 1; childIndex >= 0; childIndex--) {
                     var child = childrenList[childIndex];
                     // The allowance grows with trail size through integer division; for example,
                     // 10 followers add 2 to the squared limit. Only a follower beyond it and

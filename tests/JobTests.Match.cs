@@ -11,6 +11,7 @@ public partial class JobTests
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(10);
+        GamePlay.Player.transform.position = new Vector3(0, 0, -9);
         game.Do("click BuyFollowerButton", "click PlayButton", "wait 0.1");
         Assert.Equal("1:00", GamePlay.Text("RemainingTimeText"));
         var player = GamePlay.Player.transform;
@@ -36,6 +37,8 @@ public partial class JobTests
         using var game = new GamePlay();
         game.Do("click PlayButton", "wait 0.5");
         var egg = Object.FindObjectsOfType<Egg>().First(e => !e.isGoldenEgg);
+        foreach (var other in Object.FindObjectsOfType<Egg>())
+            other.gameObject.SetActive(other == egg);
         var wandered = egg.transform.position;
         game.Do("wait 0.2");
         Assert.NotEqual(wandered, egg.transform.position);

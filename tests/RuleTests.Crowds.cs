@@ -62,4 +62,54 @@ public partial class RuleTests
         Assert.Equal(4 + 1 + 10, big.curHealth);
         Assert.Equal(5, small.rank);
     }
+
+    /// <summary>
+    /// Rival 1 at (0, -15) with the eggs and the other leaders moved out of its reach.
+    /// </summary>
+    private static ParentController LoneRival()
+    {
+        foreach (var e in Object.FindObjectsOfType<Egg>())
+            e.gameObject.SetActive(false);
+        for (int i = 0; i < Leaders.Length; i++)
+            Leaders[i].transform.position = new Vector3(-15 + 10 * i, 0, 15);
+        Leaders[1].transform.position = new Vector3(0, 0, -15);
+        return Leaders[1];
+    }
+
+    [Fact]
+    public void ARivalLeavesItsPlainEggForAFartherGoldenOne()
+    {
+        using var game = new GamePlay();
+        var rival = LoneRival();
+        void Spawn(PoolerScript pool, float x)
+        {
+            var egg = pool.GetPooledObject();
+            egg.transform.position = new Vector3(x, 0, -15);
+            egg.SetActive(true);
+            EggSpawner.Instance.spawnedEggs.Add(egg.GetComponent<Egg>());
+        }
+        Spawn(EggSpawner.Instance.eggPooler, -3);
+        game.Do("click PlayButton", "wait 0.4");
+        Spawn(EggSpawner.Instance.eggGolderPooler, 4);
+        game.Do("wait 1.5");
+        Assert.Equal(11, rival.curHealth);
+    }
+
+    [Fact]
+    public void ARivalHemmedInByObstaclesStillSteers()
+    {
+        using var game = new GamePlay();
+        LoneRival();
+        int obstacles = LayerMask.NameToLayer("Obstacles");
+        foreach (var (x, z) in new[] { (1.5f, 0f), (-1.5f, 0f), (0f, 1.5f), (0f, -1.5f) })
+        {
+            var box = new GameObject("Pen") { layer = obstacles }.AddComponent<BoxCollider>();
+            box.transform.position = new Vector3(x, 0, -15 + z);
+            box.size = x == 0 ? new Vector3(3.5f, 2, 0.5f) : new Vector3(0.5f, 2, 3.5f);
+        }
+        Leaders[2].transform.position = new Vector3(0, 0, -11);
+        Leaders[2].curHealth = 5;
+        var play = System.Threading.Tasks.Task.Run(() => game.Do("click PlayButton", "wait 1"));
+        Assert.True(play.Wait(System.TimeSpan.FromSeconds(2)), "a second of play takes well under two seconds");
+    }
 }

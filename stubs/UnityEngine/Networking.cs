@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Dictionary<string, string> headers = new();
@@ -25,6 +25,12 @@ namespace UnityEngine.Networking
         public bool isHttpError { get; private set; }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
