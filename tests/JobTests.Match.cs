@@ -72,10 +72,7 @@ public partial class JobTests
         Rival(3).transform.position = new Vector3(12, 0, -15);
         Rival(4).transform.position = new Vector3(-15, 0, 15);
         Rival(1).curHealth = 20;
-        var egg = EggSpawner.Instance.eggPooler.GetPooledObject();
-        egg.transform.position = new Vector3(10, 0, -15);
-        egg.SetActive(true);
-        EggSpawner.Instance.spawnedEggs.Add(egg.GetComponent<Egg>());
+        EggSpawner.Instance.SpawnNormalEgg(new Vector3(10, 0, -15));
         game.Do("click PlayButton", "wait 2");
         Assert.True(Rival(1).transform.position.x < -0.5f, "the bigger one chases");
         Assert.True(Rival(2).transform.position.x < -3.5f, "the smaller one flees");

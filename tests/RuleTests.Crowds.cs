@@ -81,16 +81,12 @@ public partial class RuleTests
     {
         using var game = new GamePlay();
         var rival = LoneRival();
-        void Spawn(PoolerScript pool, float x)
-        {
-            var egg = pool.GetPooledObject();
-            egg.transform.position = new Vector3(x, 0, -15);
-            egg.SetActive(true);
-            EggSpawner.Instance.spawnedEggs.Add(egg.GetComponent<Egg>());
-        }
-        Spawn(EggSpawner.Instance.eggPooler, -3);
+        EggSpawner.Instance.SpawnNormalEgg(new Vector3(-3, 0, -15));
         game.Do("click PlayButton", "wait 0.4");
-        Spawn(EggSpawner.Instance.eggGolderPooler, 4);
+        var golden = EggSpawner.Instance.eggGolderPooler.GetPooledObject();
+        golden.transform.position = new Vector3(4, 0, -15);
+        golden.SetActive(true);
+        EggSpawner.Instance.spawnedEggs.Add(golden.GetComponent<Egg>());
         game.Do("wait 1.5");
         Assert.Equal(11, rival.curHealth);
     }
