@@ -25,7 +25,7 @@ public class AdsManager : MonoBehaviour
     {
         ShowRewardedAd("FreeSpin", () =>
         {
-            SpinWheelManager.Instance.SetSpinAvalilable();
+            SpinWheelManager.Instance.SetSpinAvailable();
             SpinWheelManager.Instance.TurnWheel();
         });
     }

@@ -49,8 +49,8 @@ public class Egg : MonoBehaviour
         if (checkPlayerCollisionTimer <= 0)
         {
             checkPlayerCollisionTimer = collisionTimerDelay;
-            int value = Physics.OverlapSphereNonAlloc(myTransform.position, 0.71f, cols, layerMask.value);
-            if (value > 0)
+            int hitCount = Physics.OverlapSphereNonAlloc(myTransform.position, 0.71f, cols, layerMask.value);
+            if (hitCount > 0)
             {
                 ParentController otherParent = cols[0].GetComponent<ParentController>();
 
@@ -96,7 +96,7 @@ public class Egg : MonoBehaviour
                 else
                 {
                     dir = newDir * movementSpeed;
-                    rotationBody.LookAt(newDir + (Vector3)rotationBody.position);
+                    rotationBody.LookAt(newDir + rotationBody.position);
                 }
             }
             // Timer resets even when the direction stays the same, so the next check waits
@@ -126,7 +126,7 @@ public class Egg : MonoBehaviour
         }
 
         dir = LevelManager.CustomNormalize(prevDir) * movementSpeed;
-        rotationBody.LookAt(prevDir + (Vector3)rotationBody.position);
+        rotationBody.LookAt(prevDir + rotationBody.position);
         wanderTimer = checkDelay;
     }
 

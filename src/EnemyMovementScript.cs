@@ -34,7 +34,7 @@ public class EnemyMovementScript : MonoBehaviour
     private Vector3 newPos;
 
     private bool allowWander;
-    private Coroutine checkNearByMermaidRoutine;
+    private Coroutine checkNearByAgentRoutine;
 
     private ParentController parentController;
     void Awake()
@@ -59,8 +59,8 @@ public class EnemyMovementScript : MonoBehaviour
 
     internal void StartMovement()
     {
-        // Random.Range with int arguments excludes the upper bound, e.g. difficulty 3 adds 0, 5 or
-        // 10.
+        // difficulty is a float, so Random.Range takes its float overload and each line adds
+        // between 0 and 5 * difficulty.
         checkRadius += 5 * Random.Range(0, LevelManager.Instance.difficulty);
         sqrCheckRadius = checkRadius * checkRadius;
         movementSpeed += 5 * Random.Range(0, LevelManager.Instance.difficulty);
@@ -73,7 +73,7 @@ public class EnemyMovementScript : MonoBehaviour
         fleeMaxAngle *= (1 - LevelManager.Instance.difficulty);
         otherParentsCloseBy = new List<ParentController>();
         dir = Vector3.right * movementSpeed;
-        checkNearByMermaidRoutine = StartCoroutine(CheckNearByAgent());
+        checkNearByAgentRoutine = StartCoroutine(CheckNearByAgent());
         egg = null;
         allowWander = true;
         parent.StartMovement();
@@ -81,9 +81,9 @@ public class EnemyMovementScript : MonoBehaviour
 
     internal void StopMovement()
     {
-        if (checkNearByMermaidRoutine != null)
+        if (checkNearByAgentRoutine != null)
         {
-            StopCoroutine(checkNearByMermaidRoutine);
+            StopCoroutine(checkNearByAgentRoutine);
         }
         dir = Vector3.zero;
         parent.StopMovement();
@@ -128,21 +128,21 @@ public class EnemyMovementScript : MonoBehaviour
             }
             if (colGot > 0)
             {
-                ParentController nearbyBiggerParent = null;
+                ParentController nearbyParent = null;
                 for (int i = 0; i < colGot; i++)
                 {
                     if (otherEnemyCols[i].attachedRigidbody != null)
                     {
-                        nearbyBiggerParent = otherEnemyCols[i].attachedRigidbody.GetComponent<ParentController>();
-                        if (nearbyBiggerParent != null)
+                        nearbyParent = otherEnemyCols[i].attachedRigidbody.GetComponent<ParentController>();
+                        if (nearbyParent != null)
                         {
                             break;
                         }
 
                         // A collider with no ParentController is taken as a child and resolved to
                         // its parent. The body must then have a ChildController.
-                        nearbyBiggerParent = otherEnemyCols[i].attachedRigidbody.GetComponent<ChildController>().parent;
-                        if (nearbyBiggerParent != null)
+                        nearbyParent = otherEnemyCols[i].attachedRigidbody.GetComponent<ChildController>().parent;
+                        if (nearbyParent != null)
                         {
                             break;
                         }
@@ -151,17 +151,17 @@ public class EnemyMovementScript : MonoBehaviour
 
                 // Only the first resolved agent is compared. Equal health counts as no threat and
                 // the enemy wanders.
-                if (nearbyBiggerParent == null)
+                if (nearbyParent == null)
                 {
                     Wander();
                 }
-                else if (parent.curHealth < nearbyBiggerParent.curHealth)
+                else if (parent.curHealth < nearbyParent.curHealth)
                 {
-                    Flee(nearbyBiggerParent.myTransform.position);
+                    Flee(nearbyParent.myTransform.position);
                 }
-                else if (parent.curHealth > nearbyBiggerParent.curHealth)
+                else if (parent.curHealth > nearbyParent.curHealth)
                 {
-                    Chase(nearbyBiggerParent.myTransform.position, false);
+                    Chase(nearbyParent.myTransform.position, false);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ public class EnemyMovementScript : MonoBehaviour
             {
                 // Keeps the current egg target only while it is active and within range. Otherwise
                 // it is cleared before the new scan.
-                if (egg != null && egg.gameObject.activeInHierarchy && Vector3.SqrMagnitude(myTransform.position - egg.myTransform.position) < checkRadius * checkRadius)
+                if (egg != null && egg.gameObject.activeInHierarchy && Vector3.SqrMagnitude(myTransform.position - egg.myTransform.position) < sqrCheckRadius)
                 {
 
                 }

@@ -410,7 +410,7 @@ public class FacebookManager : MonoBehaviour
         }
     }
 
-    void Processjson(string jsonString, FacebookAPIType aPIType)
+    void Processjson(string jsonString, FacebookAPIType apiType)
 
     {
         if (!IsLogIn())
@@ -419,7 +419,7 @@ public class FacebookManager : MonoBehaviour
             return;
         }
 
-        switch(aPIType)
+        switch(apiType)
         {
             case FacebookAPIType.Global:
                 globalLeaderboard.Clear();
@@ -431,7 +431,7 @@ public class FacebookManager : MonoBehaviour
         var jsonNode = SimpleJSON.JSON.Parse(jsonString);
         for (int i = 0; i < jsonNode["result"].Count; i++)
         {
-            if (aPIType == FacebookAPIType.Global)
+            if (apiType == FacebookAPIType.Global)
             {
                 globalLeaderboard.Add(new LeaderboardDataItem(jsonNode["result"][i]["id"],
                    jsonNode["result"][i]["packageName"],
@@ -465,7 +465,7 @@ public class FacebookManager : MonoBehaviour
             
         }
         // Only the global response clears the loading flag. The friends response does not.
-        if (aPIType == FacebookAPIType.Global)
+        if (apiType == FacebookAPIType.Global)
         {
             if (UiManager.Instance != null)
             {
@@ -473,7 +473,7 @@ public class FacebookManager : MonoBehaviour
             }
             isLoadingLeaderboards = false;
         }
-        else if (aPIType == FacebookAPIType.Friends)
+        else if (apiType == FacebookAPIType.Friends)
         {
             if (UiManager.Instance != null)
             {

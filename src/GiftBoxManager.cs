@@ -60,7 +60,7 @@ public class GiftBoxManager : MonoBehaviour
         isGiftAvailable = PlayerPrefs.GetInt("isGiftAvailable", 1) == 1;
         if (isGiftAvailable)
         {
-            SetGiftAvalilable();
+            SetGiftAvailable();
             return;
         }
 
@@ -71,12 +71,10 @@ public class GiftBoxManager : MonoBehaviour
             lastGiftRewardTakenAt = DateTime.Now.AddHours(-hoursBetweenGift);
         }
 
-        var rewardAvailableAt = DateTime.Now;
-
         // With an 8-hour interval, a gift taken at 09:00 is ready from 17:00 onward.
-        if (rewardAvailableAt.Subtract(lastGiftRewardTakenAt).TotalHours >= hoursBetweenGift)
+        if (DateTime.Now.Subtract(lastGiftRewardTakenAt).TotalHours >= hoursBetweenGift)
         {
-            SetGiftAvalilable();
+            SetGiftAvailable();
             return;
         }
 
@@ -154,14 +152,14 @@ public class GiftBoxManager : MonoBehaviour
             giftTimerPopupText.text = $"{nextRewardAt.Subtract(DateTime.Now).ToString(@"hh\:mm\:ss")}";
             if (nextRewardAt.Subtract(DateTime.Now).TotalSeconds <= 0)
             {
-                SetGiftAvalilable();
+                SetGiftAvailable();
                 yield break;
             }
             yield return new WaitForSeconds(1);
         }
     }
 
-    internal void SetGiftAvalilable()
+    internal void SetGiftAvailable()
     {
         isGiftAvailable = true;
         giftTimerMenuText.text = "Free Gift";

@@ -103,11 +103,11 @@ public class LevelManager : MonoBehaviour
 
         playTime = playTimeAndroid;
 
-        // Randomaizes spawn area
-        int num = Random.Range(0, 2);
-        spawnArea = num == 0 ? spawnArea1 : spawnArea2;
-        topLeftTransform = num == 0 ? spawnArea1TopLeft : spawnArea2TopLeft;
-        bottomRightTransform = num == 0 ? spawnArea1TopRight : spawnArea2TopRight;
+        // Randomizes spawn area
+        int spawnAreaIndex = Random.Range(0, 2);
+        spawnArea = spawnAreaIndex == 0 ? spawnArea1 : spawnArea2;
+        topLeftTransform = spawnAreaIndex == 0 ? spawnArea1TopLeft : spawnArea2TopLeft;
+        bottomRightTransform = spawnAreaIndex == 0 ? spawnArea1TopRight : spawnArea2TopRight;
 
         for (int i = spawnArea.Length - 1; i > 0; i--)
         {
@@ -119,9 +119,9 @@ public class LevelManager : MonoBehaviour
 
         parents[0].indicatorInfo = Instantiate(UiManager.Instance.playerIndicatorPrefab, UiManager.Instance.playerIndicatorParent).GetComponent<PlayerIndicatorInfo>();
         parents[0].parentIndex = 0;
-        Vector3 temp1 = spawnArea[0].position;
-        temp1.y = parents[0].transform.position.y;
-        parents[0].transform.position = temp1;
+        Vector3 playerSpawnPos = spawnArea[0].position;
+        playerSpawnPos.y = parents[0].transform.position.y;
+        parents[0].transform.position = playerSpawnPos;
 
         // Initializes all parents
         for (int i = 1; i < parents.Length; i++)
@@ -170,7 +170,7 @@ public class LevelManager : MonoBehaviour
         topThree = PlayerPrefs.GetInt("topThree", 0);
         enemiesKilled = PlayerPrefs.GetInt("enemiesKilled", 0);
         totalBabiesCollected = PlayerPrefs.GetInt("totalBabiesCollected", 0);
-        difficulty = ((float)numWins / (gamesPlayed + difficultyModifier));
+        difficulty = numWins / (gamesPlayed + difficultyModifier);
 
         UiManager.Instance.SetStats(bestScore, totalScore, gamesPlayed, numWins, topThree, totalBabiesCollected, enemiesKilled);
 
@@ -621,13 +621,13 @@ public class LevelManager : MonoBehaviour
 
     public static Vector3 CustomNormalize(Vector3 v)
     {
-        double num = System.Math.Sqrt((double)(v.x * v.x + v.y * v.y + v.z * v.z));
-        if (num > 9.999999747378752E-06)
+        double magnitude = System.Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z);
+        if (magnitude > Vector3.kEpsilon)
         {
-            float num2 = (float)num;
-            v.x /= num2;
-            v.y /= num2;
-            v.z /= num2;
+            float floatMagnitude = (float)magnitude;
+            v.x /= floatMagnitude;
+            v.y /= floatMagnitude;
+            v.z /= floatMagnitude;
             return v;
         }
         return Vector3.zero;

@@ -494,9 +494,9 @@ public class ParentController : MonoBehaviour, System.IComparable<ParentControll
     private void CheckPlayerCollision(float deltaTime) {
         if (checkPlayerCollisionTimer <= 0) {
             checkPlayerCollisionTimer = collisionTimerDelay;
-            int num = Physics.OverlapSphereNonAlloc(myTransform.position, 0.71f, cols, layerMask);
-            if (num > 0) {
-                for (int i = 0; i < num; i++) {
+            int hitCount = Physics.OverlapSphereNonAlloc(myTransform.position, 0.71f, cols, layerMask);
+            if (hitCount > 0) {
+                for (int i = 0; i < hitCount; i++) {
                     ParentController otherParentController = cols[i].gameObject.GetComponent<ParentController>();
                     ChildController childController = cols[i].gameObject.GetComponent<ChildController>();
                     if (childController != null) {

@@ -50,9 +50,9 @@ public class SkinsManager : MonoBehaviour
         // throws.
         shopScreenObjects[shopIndex].SetActive(true);
 
-        var skin1 = skins[shopIndex];
-        if(skin1.hasPlayedAtLeastOnce)
-            winCountText.text = $"Won {skin1.winCount} {(skin1.winCount == 1 ? "time" : "times")}";
+        var selectedSkin = skins[shopIndex];
+        if(selectedSkin.hasPlayedAtLeastOnce)
+            winCountText.text = $"Won {selectedSkin.winCount} {(selectedSkin.winCount == 1 ? "time" : "times")}";
         else
             winCountText.text = $"Not Used Yet";
 
@@ -80,7 +80,7 @@ public class SkinsManager : MonoBehaviour
             // Each listener needs its own copy, because every lambda would otherwise share the one
             // loop variable.
             var ii = i;
-            skinButtons[ii].onClick.AddListener(() => { SelectPolitician(ii); });
+            skinButtons[ii].onClick.AddListener(() => { SelectSkin(ii); });
             skinButtons[ii].GetComponent<Image>().sprite = skins[ii].shopThumb;
             var item = Instantiate(skins[i].runningModel, skinPlacementTransform);
             var pos = Vector3.zero;
@@ -90,10 +90,10 @@ public class SkinsManager : MonoBehaviour
             item.SetActive(false);
             // Searches this object with inactive children included, and turns off emission on
             // every particle system it finds.
-            var trailRenderers = GetComponentsInChildren<ParticleSystem>(true);
-            foreach (var trailRenderer in trailRenderers)
+            var particleSystems = GetComponentsInChildren<ParticleSystem>(true);
+            foreach (var ps in particleSystems)
             {     
-                var emission = trailRenderer.emission;
+                var emission = ps.emission;
                 emission.enabled = false;
             }
 
@@ -122,7 +122,7 @@ public class SkinsManager : MonoBehaviour
 
     public Button[] skinButtons;
 
-    public void SelectPolitician(int index)
+    public void SelectSkin(int index)
     {
         // Re-picking the shown skin does nothing, so there is no sound, save or reshuffle.
         if(shopIndex == index)

@@ -74,7 +74,7 @@ public class SpinWheelManager : MonoBehaviour {
 
         if (isSpinAvailable)
         {
-            SetSpinAvalilable();
+            SetSpinAvailable();
         }
         else
         {
@@ -83,10 +83,9 @@ public class SpinWheelManager : MonoBehaviour {
             if (!DateTime.TryParse(PlayerPrefs.GetString("lastRewardTakenAt"), out lastRewardTakenAt))
                 lastRewardTakenAt = DateTime.Now.AddHours(-hoursBetweenSpin);
 
-            var now = DateTime.Now;
-            if (now.Subtract(lastRewardTakenAt).TotalHours >= hoursBetweenSpin)
+            if (DateTime.Now.Subtract(lastRewardTakenAt).TotalHours >= hoursBetweenSpin)
             {
-                SetSpinAvalilable();
+                SetSpinAvailable();
             }
             else
             {
@@ -149,18 +148,18 @@ public class SpinWheelManager : MonoBehaviour {
         {
             // The TimeSpan "hh" field is the hours part only, from 0 to 23.
             nextSpinAvailableAfterText.text = nextRewardAt.Subtract(DateTime.Now).ToString("hh\\:mm\\:ss");
-            // Checked once a second. When the spin is due, SetSpinAvalilable stops this routine
+            // Checked once a second. When the spin is due, SetSpinAvailable stops this routine
             // and the break ends it as well.
             if (nextRewardAt.Subtract(DateTime.Now).TotalSeconds <= 0)
             {
 
-                SetSpinAvalilable();
+                SetSpinAvailable();
                 break;
             }
             yield return new WaitForSeconds(1f);
         }
     }
-    internal void SetSpinAvalilable()
+    internal void SetSpinAvailable()
     {
         glowGo.SetActive(true);
         isSpinAvailable = true;
@@ -306,7 +305,7 @@ public class SpinWheelManager : MonoBehaviour {
         // The spin always lasts six seconds, whatever the final angle.
         float maxLerpRotationTime = 6f;
 
-        // calculate current position depending on math fearping type
+        // calculate current position depending on math lerping type
         _currentLerpRotationTime += Time.deltaTime;
         // Once past six seconds, the time is clamped so this frame lands at t = 1, exactly on
         // _finalAngle.

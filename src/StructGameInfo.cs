@@ -40,7 +40,7 @@ public class StructGameInfo
     /// Only the Google Play link is exposed; the Apple, Amazon and Samsung links are stored but
     /// nothing here returns them.
     /// </summary>
-    public string StoerURL { get { return m_GooglePlayStoreLink; } }
+    public string StoreURL { get { return m_GooglePlayStoreLink; } }
     public int GameId { get { return m_GameId; } }
     public Color DownloadBtnColor { get { return m_DownloadBtnColor; } }
     public Color DownloadBtnTxtColor { get { return m_DownloadBtnTxtColor; } }

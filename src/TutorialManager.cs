@@ -81,38 +81,38 @@ public class TutorialManager : MonoBehaviour
         {
             playerChildrenAnim[i]= GameObject.Instantiate(skinToUse.runningModel, childPositions[i]).GetComponent<Animation>();
         }
-        Skin skinToUse1 = skinToUse;
+        Skin enemySmallSkin = skinToUse;
         // Re-roll until the colour differs from the player's. This loop never ends if the skins
         // list holds only one skin.
-        while (skinToUse1 == skinToUse)
+        while (enemySmallSkin == skinToUse)
         {
             int index = Random.Range(0, SkinsManager.Instance.skins.Count);
-            skinToUse1 = SkinsManager.Instance.skins[index];
+            enemySmallSkin = SkinsManager.Instance.skins[index];
         }
         enemySmallHealthText.text = "3";
-        enemySmallHealthText.color = skinToUse1.textColor;
-        enemySmallHealthBg.color = skinToUse1.color;
-        enemySmallIndicator.color = skinToUse1.color;
-        GameObject.Instantiate(skinToUse1.runningModel, enemySmallModel);
+        enemySmallHealthText.color = enemySmallSkin.textColor;
+        enemySmallHealthBg.color = enemySmallSkin.color;
+        enemySmallIndicator.color = enemySmallSkin.color;
+        GameObject.Instantiate(enemySmallSkin.runningModel, enemySmallModel);
         for (int i = 0; i < enemySmallChildPositions.Length; i++)
         {
-            GameObject.Instantiate(skinToUse1.runningModel, enemySmallChildPositions[i]);
+            GameObject.Instantiate(enemySmallSkin.runningModel, enemySmallChildPositions[i]);
         }
-        Skin skinToUse2 = skinToUse;
+        Skin enemyBigSkin = skinToUse;
         // Needs at least three distinct skins in the list, otherwise this loop never ends.
-        while (skinToUse2 == skinToUse || skinToUse2 == skinToUse1)
+        while (enemyBigSkin == skinToUse || enemyBigSkin == enemySmallSkin)
         {
             int index = Random.Range(0, SkinsManager.Instance.skins.Count);
-            skinToUse2 = SkinsManager.Instance.skins[index];
+            enemyBigSkin = SkinsManager.Instance.skins[index];
         }
         enemyBigHealthText.text = "26";
-        enemyBigHealthText.color = skinToUse2.textColor;
-        enemyBigHealthBg.color = skinToUse2.color;
-        enemyBigIndicator.color = skinToUse2.color;
-        GameObject.Instantiate(skinToUse2.runningModel, enemyBigModel);
+        enemyBigHealthText.color = enemyBigSkin.textColor;
+        enemyBigHealthBg.color = enemyBigSkin.color;
+        enemyBigIndicator.color = enemyBigSkin.color;
+        GameObject.Instantiate(enemyBigSkin.runningModel, enemyBigModel);
         for (int i = 0; i < enemyBigChildPositions.Length; i++)
         {
-            GameObject.Instantiate(skinToUse2.runningModel, enemyBigChildPositions[i]);
+            GameObject.Instantiate(enemyBigSkin.runningModel, enemyBigChildPositions[i]);
         }
 
         // Each pickup and the small rival travel for the sum of every wait before the player

@@ -135,7 +135,7 @@ public partial class JobTests
         Assert.Equal(ZalreLia.Plateform.ANDROID, info.GetPlatform());
         Assert.Matches("^[0-9a-f]{40}$", info.GetDeviceODIN1());
 
-        var json = new ZalreLia.Location.JalreRel { name = "Home", latitude = 12.5, country = "India" }.ToString();
+        var json = new ZalreLia.Location.LocationInfo { name = "Home", latitude = 12.5, country = "India" }.ToString();
         var root = System.Text.Json.JsonDocument.Parse(json).RootElement;
         Assert.Equal("Home", root.GetProperty("name").GetString());
         Assert.Equal(12.5, root.GetProperty("latitude").GetDouble());

@@ -7,7 +7,7 @@ namespace ZalreLia.Location
 	/// <summary>
 	/// Contains the location info.
 	/// </summary>
-	public class JalreRel
+	public class LocationInfo
 	{
 		/// <summary>
 		/// longitude of the location.
