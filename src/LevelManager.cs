@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using PersistentSaveData;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

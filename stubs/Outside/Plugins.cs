@@ -66,11 +66,6 @@ namespace GooglePlayGames
     }
 }
 
-namespace PersistentSaveData
-{
-    class Placeholder { }
-}
-
 namespace AdNetwork
 {
     public static class RewardedAds
