@@ -7,7 +7,7 @@ public partial class JobTests
     private static ParentController Rival(int i) => GamePlay.Level.parents[i];
 
     [Fact]
-    public void Job04_MatchRunsTheTimerAndMovesPlayerTrailRivalsAndCamera()
+    public void MatchRunsTheTimerAndMovesPlayerTrailRivalsAndCamera()
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(10);
@@ -32,7 +32,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job05_NormalEggAddsOneFollowerAndGoldenEggTen()
+    public void NormalEggAddsOneFollowerAndGoldenEggTen()
     {
         using var game = new GamePlay();
         game.Do("click PlayButton", "wait 0.5");
@@ -61,7 +61,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job06_RivalsFleeBiggerChaseSmallerAndGoForEggs()
+    public void RivalsFleeBiggerChaseSmallerAndGoForEggs()
     {
         using var game = new GamePlay();
         foreach (var e in Object.FindObjectsOfType<Egg>())
@@ -81,7 +81,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job07_BiggerCrowdStealsFollowersKnocksOutAndIsRewarded()
+    public void BiggerCrowdStealsFollowersKnocksOutAndIsRewarded()
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(20);
@@ -110,7 +110,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job08_FollowerCaughtOnARockIsLeftBehindAndTurnsBackIntoAnEgg()
+    public void FollowerCaughtOnARockIsLeftBehindAndTurnsBackIntoAnEgg()
     {
         using var game = new GamePlay();
         // A fan picked up north-east of the cross-shaped Rock0 follows the player, who runs off
@@ -127,7 +127,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job09_PowersArePickedUpOnTheFieldAndUsedFromTheInventory()
+    public void PowersArePickedUpOnTheFieldAndUsedFromTheInventory()
     {
         using var game = new GamePlay();
         GamePlay.Level.speedPowerCount = GamePlay.Level.shieldPowerCount = 1;
@@ -151,7 +151,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job10_LiveRankingAndIndicatorsFollowTheCrowds()
+    public void LiveRankingAndIndicatorsFollowTheCrowds()
     {
         using var game = new GamePlay();
         game.Do("click PlayButton", "wait 0.1");
@@ -187,7 +187,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job11_LevelEndRewardsByRankShowsResultsAndGoesOnToANewMatch()
+    public void LevelEndRewardsByRankShowsResultsAndGoesOnToANewMatch()
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(60);
@@ -212,7 +212,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job25_CheatEggSettingsAreTakenByTheEggSpawner()
+    public void CheatEggSettingsAreTakenByTheEggSpawner()
     {
         System.Environment.SetEnvironmentVariable("GAME_CHEATS", "10 5 100");
         try
@@ -231,7 +231,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job26_EggTouchingAnObstacleIsSwitchedOff()
+    public void EggTouchingAnObstacleIsSwitchedOff()
     {
         using var game = new GamePlay();
         var eggs = Object.FindObjectsOfType<Egg>();

@@ -21,7 +21,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job02_LegalAndInfoPopupsReturnToTheStateBefore()
+    public void LegalAndInfoPopupsReturnToTheStateBefore()
     {
         using var game = new GamePlay(toMenu: false);
         game.Do("wait 3");
@@ -37,7 +37,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job03_LevelSetUpGivesRivalsTheirOwnSkinsNamesPlacesAndEggs()
+    public void LevelSetUpGivesRivalsTheirOwnSkinsNamesPlacesAndEggs()
     {
         using var game = new GamePlay();
         var parents = GamePlay.Level.parents;
@@ -58,7 +58,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job12_StartingFollowersCostDoubleEveryTwoAndAreRefundedAboveTheMaximum()
+    public void StartingFollowersCostDoubleEveryTwoAndAreRefundedAboveTheMaximum()
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(50);
@@ -79,7 +79,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job13_PickedSkinIsWornAndRivalsAreReskinnedSoNoColourIsShared()
+    public void PickedSkinIsWornAndRivalsAreReskinnedSoNoColourIsShared()
     {
         using var game = new GamePlay();
         var parents = GamePlay.Level.parents;
@@ -93,7 +93,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job21_TutorialPlaysOnFirstLaunchAndFromTheMenu()
+    public void TutorialPlaysOnFirstLaunchAndFromTheMenu()
     {
         using var game = new GamePlay(toMenu: false);
         PlayerPrefs.SetInt("LegalAgreementAccepted", 1);
@@ -114,7 +114,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job22_ButtonClicksAreReportedToAnalytics()
+    public void ButtonClicksAreReportedToAnalytics()
     {
         using var game = new GamePlay();
         game.Do("click InfoButton", "click InfoCloseButton", "click LeaderboardButton", "click LeaderboardCloseButton", "click PlayButton");
@@ -123,7 +123,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job23_FpsTextShowsTheFrameRate()
+    public void FpsTextShowsTheFrameRate()
     {
         using var game = new GamePlay();
         game.Do("wait 1.1");
@@ -131,7 +131,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job28_BackClosesWhatGameStateNamesButNotDuringAMatch()
+    public void BackClosesWhatGameStateNamesButNotDuringAMatch()
     {
         using var game = new GamePlay(toMenu: false);
         game.Do("wait 3", "click DisclaimerButton", "back");

@@ -14,7 +14,7 @@ public partial class JobTests
     };
 
     [Fact]
-    public void Job14_SpinWheelGivesTheRewardWhereItStopsDoublesByAdAndSpinsAgainByAd()
+    public void SpinWheelGivesTheRewardWhereItStopsDoublesByAdAndSpinsAgainByAd()
     {
         using var game = new GamePlay();
         var spin = SpinWheelManager.Instance;
@@ -37,7 +37,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job15_GiftBoxGivesARewardDoublesByAdAndTakesAnHourOffItsCountdownByAd()
+    public void GiftBoxGivesARewardDoublesByAdAndTakesAnHourOffItsCountdownByAd()
     {
         using var game = new GamePlay();
         game.Do("click GiftButton", "wait 2.5");
@@ -59,7 +59,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job16_XpRaisesTheLevelAndTheLevelTutorialShowsFromLevelTwo()
+    public void XpRaisesTheLevelAndTheLevelTutorialShowsFromLevelTwo()
     {
         using var game = new GamePlay();
         ProgressManager.Instance.curXp = 99;

@@ -10,7 +10,7 @@ public partial class JobTests
         GameObject.Find(parent).transform.GetChild(i).GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
 
     [Fact]
-    public void Job17_FacebookLogInRewardsOnceSubmitsScoresAndFillsLeaderboards()
+    public void FacebookLogInRewardsOnceSubmitsScoresAndFillsLeaderboards()
     {
         FB.AccountId = "17017";
         try
@@ -46,7 +46,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job18_GoogleLeaderboardGetsScoresKeepsSignInAndLogsOutOnResume()
+    public void GoogleLeaderboardGetsScoresKeepsSignInAndLogsOutOnResume()
     {
         GooglePlayGames.PlayGamesPlatform.Authenticated = false;
         using var game = new GamePlay();
@@ -67,7 +67,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job19_NotificationsAreSetOnPauseAndQuitAndCancelledOnResume()
+    public void NotificationsAreSetOnPauseAndQuitAndCancelledOnResume()
     {
         using var game = new GamePlay();
         game.Do("click GiftButton", "wait 2.5", "pause");
@@ -83,7 +83,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job20_ProgressIsSavedAndLoadedAcrossLaunches()
+    public void ProgressIsSavedAndLoadedAcrossLaunches()
     {
         using var game = new GamePlay();
         GamePlay.Level.AddShells(35);
@@ -106,7 +106,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job24_HoldingUpRaisesTheBlurAndDownLowersItWithinZeroToTwenty()
+    public void HoldingUpRaisesTheBlurAndDownLowersItWithinZeroToTwenty()
     {
         using var game = new GamePlay(toMenu: false);
         game.Do("scene Blur");
@@ -121,7 +121,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job27_SplashRegistersTheDeviceInformationAndCloudPrefs()
+    public void SplashRegistersTheDeviceInformationAndCloudPrefs()
     {
         var cloud = PluginsCloudPref.instance;
         using var game = new GamePlay(toMenu: false);
